@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace norvatec.Mobile.Views
+{
+    public partial class MainView : Frame
+    {
+        /// <summary>
+        /// Frame-based view whose content comes from its XAML.
+        /// </summary>
+        public MainView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using norvatec.Mobile.Models;
+using norvatec.Mobile.ViewModels;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace norvatec.Mobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TripDetailsPage : ContentPage
+    {
+        /// <summary>
+        /// The tap targets are StackLayouts and Frames, which have no Command property, so each one
+        /// gets a gesture recognizer.
+        /// </summary>
+        public TripDetailsPage()
+        {
+            InitializeComponent();
+           
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            // The commands are read once here, so BindingContext must already hold a
+            // TripDetailsViewModel. Replacing the BindingContext later leaves these taps on the
+            // old view model's commands.
+            BackBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).BackPop });
+            AboutBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenEditAbout });
+            ScheduleBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenEditSchedule });
+            MakePaymentBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenMakePayment });
+            CancelBookingBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenCancelBooking });
+        }
+    }
+}
