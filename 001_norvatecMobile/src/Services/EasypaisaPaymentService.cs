@@ -2,9 +2,6 @@ using System;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using norvatec.Mobile.Models.EasypaisaPayment;
-using norvatec.Mobile.Models.EasypaisaPayment.Request;
-using norvatec.Mobile.Models.EasypaisaPayment.Response;
 using norvatec.Mobile.Views;
 using RestSharp;
 using Xamarin.Forms;
@@ -18,7 +15,7 @@ namespace norvatec.Mobile.Services
         {
             // over the counter
 
-            var client = new RestClient("https://easypay.easypaisa.com.pk/easypay-service/rest/v4/initiate-otc-transaction");
+            var client = new RestClient(Properties.Resources.EasypaisaUrl + "initiate-otc-transaction");
 
             var request = new RestRequest();
             request.Method = Method.POST;
@@ -47,7 +44,7 @@ namespace norvatec.Mobile.Services
 
         public async Task<bool> MA_Payment(string orderId, double transactionAmount, string mobileAccountNo, string emailAddress)
         {
-            var client = new RestClient("https://easypay.easypaisa.com.pk/easypay-service/rest/v4/initiate-ma-transaction");
+            var client = new RestClient(Properties.Resources.EasypaisaUrl + "initiate-ma-transaction");
             var request = new RestRequest();
             request.Method = Method.POST;
             request.AddHeader("Content-Type", "application/json");

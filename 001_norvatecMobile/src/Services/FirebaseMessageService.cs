@@ -19,7 +19,7 @@ namespace norvatec.Mobile.Services
 
             await Task.Run(() =>
             {
-                WebRequest tRequest = WebRequest.Create("https://fcm.googleapis.com/fcm/send");
+                WebRequest tRequest = WebRequest.Create(Properties.Resources.FcmUrl);
                 tRequest.Method = "post";
 
                 tRequest.Headers.Add(string.Format("Authorization: key={0}", ServerKey));

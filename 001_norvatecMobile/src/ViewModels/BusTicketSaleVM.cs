@@ -3,13 +3,10 @@ using FormsControls.Base;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using norvatec.Mobile.ApiService;
 using System.Runtime.CompilerServices;
 using norvatec.Mobile.Models;
 using Xamarin.Forms.Xaml.Diagnostics;
 using norvatec.Mobile.Views;
-using norvatec.Mobile.Shared;
-using norvatec.Mobile.Helpers;
 
 namespace norvatec.Mobile.ViewModels
 {

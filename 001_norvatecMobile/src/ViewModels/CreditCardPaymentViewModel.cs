@@ -22,7 +22,7 @@ namespace norvatec.Mobile.ViewModels
             OrderId = orderId;
 
             string key = "YOUR_PAYMENT_KEY";
-            this.Url = "https://booking-site.example/Uxuig56Y?key=" + key + "&orderId=" + orderId + "&transactionAmount=" + transactionAmount.ToString("0.0") + "&mobileAccountNo=" + mobileAccountNo + "&emailAddress=" + emailAddress;
+            this.Url = Properties.Resources.CreditCardPaymentUrl + "?key=" + key + "&orderId=" + orderId + "&transactionAmount=" + transactionAmount.ToString("0.0") + "&mobileAccountNo=" + mobileAccountNo + "&emailAddress=" + emailAddress;
             IsWebViewVisible = false;
             IsLoading = true;
         }

@@ -1,4 +1,3 @@
-using norvatec.Mobile.Helpers;
 using norvatec.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using norvatec.Mobile.Constants;
-using norvatec.Mobile.Managers;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Renderers;
 using norvatec.Mobile.Services;
@@ -15,60 +13,20 @@ namespace norvatec.Mobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfirmBookingPage : ContentPage
     {
-        #region Event Handlers
-        /// <summary>
-        /// Raises change notifications for bindings. BindingContext is the page itself.
-        /// </summary>
-        void NotifyPropertyChanged([CallerMemberName] string name = null)
-        {
-            OnPropertyChanged(name);
-        }
-        #endregion
-
         #region Fields
-        BookingService bookingService = new BookingService();
-        SystemConfigurationService systemConfigurationService = new SystemConfigurationService();
-
-        private bool isLoading;
-        private bool isMobileEnabled;
-        private bool isEmailEnabled;
-        private bool isFullNameEnabled;
-        private bool isDiscountVisible;
-        private bool isChangeMobileVisible;
-        #endregion
-
-        #region Constructors
-        /// <summary>
-        /// Uses cached system configurations when present; otherwise it fetches them without
-        /// awaiting, so the constructor returns before charges and discount are bound.
-        /// </summary>
-        public ConfirmBookingPage()
-        {
-            InitializeComponent();
-            BindingContext = this;
-
-            IsMobileEnabled = false;
-            IsEmailEnabled = false;
-            IsFullNameEnabled = false;
-            IsDiscountVisible = false;
-            IsChangeMobileVisible = false;
-            var user = PreferencesManager.GetUser();
-            if (GlobalManager.SystemConfigurations == null)
-            {
-                GetConfigurationData();
-            }
-            else
-            {
-                BindSystemConfigurationData();
-            }
-        }
-
+        StackLayout BackBtn;
+        Label ChangeMobileLbl;
+        InputKit.CheckBox SeparateRoomChkBtn;
+        InputKit.RadioButton Payment20RdBtn;
+        InputKit.RadioButton FullPaymentRdBtn;
+        Entry CouponCodeTxt;
+        Frame ConfirmBtn;
         #endregion
 
         #region Layout
         private void InitializeComponent()
         {
-            var regularFont = (string)Application.Current.Resources["RegularFont"];
+            var regularFont = (string)(OnPlatform<string>)Application.Current.Resources["RegularFont"];
             var primaryColor = Color.FromHex("#309F5D");
             var darkColor = Color.FromHex("#0D632B");
             var lightTextColor = Color.FromHex("#FAFAFA");
@@ -446,216 +404,6 @@ namespace norvatec.Mobile.Views
             };
             label.SetBinding(Label.TextProperty, path, stringFormat: format);
             return label;
-        }
-        #endregion
-
-        #region Page Life Cycle
-        protected async override void OnAppearing()
-        {
-            base.OnAppearing();
-            var user = PreferencesManager.GetUser();
-            applyDiscount(ref user);
-        }
-        #endregion
-
-        #region Life Cycle
-        /// <summary>
-        /// Failures are swallowed; on a non-success result or an exception the page keeps its
-        /// default charges and button text, and the next page instance tries again because the
-        /// global cache stays null.
-        /// </summary>
-        private async void GetConfigurationData()
-        {
-            try
-            {
-                var result = await systemConfigurationService.GetSystemConfigurations();
-
-                if (result.Success)
-                {
-                    GlobalManager.SystemConfigurations = result.Content;
-                    BindSystemConfigurationData();
-                }
-            }
-            catch (Exception e)
-            {
-            }
-        }
-        #endregion
-
-        #region Click Event Handler
-        private async Task Back()
-        {
-            await Navigation.PopToRootAsync(true);
-        }
-
-        private async Task PlaceBooking()
-        {
-            try
-            {
-                IsLoading = true;
-                Booking booking = GetBookingData();
-
-                var result = await bookingService.Book(booking);
-
-                if (result.Success)
-                {
-                    var bookingCode = result.Content["bookingCode"];
-                    // The booking code returned by the server is appended directly to the
-                    // configured payment URL and opened outside the app.
-                    Device.OpenUri(new Uri(GlobalManager.SystemConfigurations.PaymentUrl + bookingCode));
-                }
-                else
-                {
-                    await DisplayAlert("Error!", result.Error, "Ok");
-                }
-            }
-            catch(Exception e)
-            {
-                await DisplayAlert("Oops!", "Unable to place booking at the moment. Please try again.", "Ok");
-            }
-            finally
-            {
-                // Always clears the spinner, whether the booking succeeded, returned an error or
-                // threw.
-                IsLoading = false;
-            }
-        }
-        #endregion
-
-        #region Methods
-        /// <summary>
-        /// Copies configured charges, the flat discount and the button text into bindable
-        /// properties, then applies the discount. Does nothing when the configuration is null.
-        /// </summary>
-        private void BindSystemConfigurationData()
-        {
-            var result = GlobalManager.SystemConfigurations;
-            if (result != null)
-            {
-                ConfirmBtnText = result.BtnProceedToPaymentText;
-                SeparateRoomCharges = Convert.ToDouble(result.SRCharges);
-                SeparateRoomChargesPerSeat = Convert.ToDouble(result.SRChargesPerSeat);
-                OnlinePaymentDiscountFlat = Convert.ToDouble(result.OnlinePaymentDiscountFlat);
-
-                var user = PreferencesManager.GetUser();
-                applyDiscount(ref user);
-            }
-        }
-
-        private Booking GetBookingData()
-        {
-            Booking bookingObject = new Booking();
-            // Needs GlobalManager.SystemConfigurations loaded; if the configuration fetch failed
-            // it is still null and this line throws, which PlaceBooking's catch turns into the
-            // generic alert.
-            bookingObject.AdminUserId = Convert.ToInt32(GlobalManager.SystemConfigurations.AdminUserId);
-            User user = PreferencesManager.GetUser();
-
-            bookingObject.DepartureCity = user.DepartureCity;
-            bookingObject.RouteCode = Convert.ToInt32(user.RouteCode);
-            bookingObject.FleetId = user.FleetID;
-            bookingObject.FleetTiming = user.FleetTiming;
-            bookingObject.DepartureDate = user.TravelDate;
-            // Price is the ticket total minus the stored discount. For example, a total of 5000
-            // with a flat discount of 200 gives a Price of 4800, while PriceWithoutDiscount stays
-            // 5000.
-            bookingObject.Price = user.TotalTicketRate - user.DiscountRates;
-            bookingObject.PriceWithoutDiscount = user.TotalTicketRate;
-
-            bookingObject.FullName = FullName;
-            bookingObject.MobileNo = Mobile;
-            bookingObject.Email = Email;
-
-            bookingObject.DiscountCode = user.CouponCode;
-            // When a separate room is chosen, the seat count comes from the configured threshold,
-            // not from the traveller's NoOfSeats; otherwise it is 0.
-            bookingObject.SRSeatsCount = SeparateRoom ? Convert.ToInt32(GlobalManager.SystemConfigurations.SRChargesThresholdSeats) : 0;
-
-            // The payment amount choice is read from the radio button itself because the 20% and
-            // full-payment buttons have no binding.
-            bookingObject.PaymentMethod = GetPaymentMethod();
-            bookingObject.PaymentType = GetPaymentType();
-            bookingObject.TotalAmt = TotalAmt;
-            bookingObject.SRPrice = user.SRCharges;
-            bookingObject.TermId = Convert.ToInt32(GlobalManager.SystemConfigurations.BookingTermId);
-            bookingObject.PaidAmount20 = Amount20;
-            bookingObject.AmountTransferred = user.TotalTicketRate;
-            bookingObject.CityFrom = user.CityFrom;
-            bookingObject.CityTo = Convert.ToInt32(user.CityTo);
-            bookingObject.SeatsCount = user.NoOfSeats;
-
-            return bookingObject;
-        }
-
-        /// <summary>
-        /// Seeds the flat online-payment discount only when the stored user has no discount yet
-        /// (DiscountRates == 0), so a coupon or an earlier discount is never overwritten. The user
-        /// is re-read after saving so the fields below come from the persisted copy. Runs from both
-        /// OnAppearing and BindSystemConfigurationData; if it runs before configuration data
-        /// arrives, OnlinePaymentDiscountFlat may still be 0 and 0 is what gets saved.
-        /// </summary>
-        private void applyDiscount(ref User user)
-        {
-            // The ref argument is always replaced here, so whatever the caller passed in is
-            // ignored.
-            user = PreferencesManager.GetUser();
-            if (user.DiscountRates == 0)
-            {
-                decimal discountRates = Convert.ToDecimal(OnlinePaymentDiscountFlat);
-                user.DiscountCode = "Online Payment Discount";
-                user.DiscountRates = discountRates;
-                PreferencesManager.SaveUser(JsonConvertor.ToJson(user));
-                user = PreferencesManager.GetUser();
-            }
-
-            FullName = user.FullName;
-            Mobile = user.Mobile;
-            Email = user.Email;
-
-            IsChangeMobileVisible = String.IsNullOrEmpty(this.Mobile);
-
-            SeparateRoom = user.IsSeparateRoom;
-
-            // Forces SeparateRoom off when the option is hidden, so a stored IsSeparateRoom cannot
-            // add room charges the user cannot see or untick.
-            if (IsSeparateRoomVisible == false)
-            {
-                SeparateRoom = false;
-            }
-
-            IsLoading = false;
-        }
-
-        private string GetPaymentMethod()
-        {
-            if (Payment20RdBtn.IsChecked)
-            {
-                return "payment20";
-            }
-            else
-            {
-                return "fullPayment";
-            }
-        }
-
-        /// <summary>
-        /// Credit card is the fallback whenever neither Easypaisa option is checked, including when
-        /// nothing is selected.
-        /// </summary>
-        private string GetPaymentType()
-        {
-            if(EasypaisaShop)
-            {
-                return "easypaisaShop";
-            }
-            else if(EasypaisaMobileAccount)
-            {
-                return "easypaisaMobileAccount";
-            }
-            else
-            {
-                return "creditCard";
-            }
         }
         #endregion
     }

@@ -1,7 +1,6 @@
 using norvatec.Mobile.ViewModels;
 using Plugin.FirebaseAuth;
 using norvatec.Mobile.Models;
-using norvatec.Mobile.Helper;
 using System.Runtime.CompilerServices;
 
 using Xamarin.Essentials;

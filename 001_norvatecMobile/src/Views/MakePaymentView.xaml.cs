@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Pages;
 using RestSharp;
 using norvatec.Mobile.ViewModels;
-using norvatec.Mobile.Views.Popup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

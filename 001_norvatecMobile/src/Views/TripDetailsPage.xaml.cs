@@ -13,9 +13,18 @@ namespace norvatec.Mobile.Views
         /// The tap targets are StackLayouts and Frames, which have no Command property, so each one
         /// gets a gesture recognizer.
         /// </summary>
-        public TripDetailsPage()
+        public TripDetailsPage(int tripId, string bookingId) : this(page => new TripDetailsViewModel(page.Navigation, page, tripId, bookingId))
+        {
+        }
+
+        public TripDetailsPage(Trip trip, Booking booking) : this(page => new TripDetailsViewModel(page.Navigation, page, trip, booking))
+        {
+        }
+
+        TripDetailsPage(System.Func<TripDetailsPage, TripDetailsViewModel> createViewModel)
         {
             InitializeComponent();
+            BindingContext = createViewModel(this);
            
             NavigationPage.SetHasNavigationBar(this, false);
 

@@ -1,0 +1,7 @@
+namespace norvatec.Mobile.DependencyServices
+{
+    public interface ICurrentPath
+    {
+        string GetCurrentPath();
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace norvatec.Mobile.Renderers
+{
+    public class CustomEditor : Editor
+    {
+    }
+}
