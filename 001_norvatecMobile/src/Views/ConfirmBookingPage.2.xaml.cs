@@ -10,7 +10,6 @@ using InputKit = Plugin.InputKit.Shared.Controls;
 
 namespace norvatec.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfirmBookingPage : ContentPage
     {
         #region Fields

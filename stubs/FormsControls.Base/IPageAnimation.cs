@@ -1,0 +1,25 @@
+// Stand-in for the FormsControls.Base plugin: a page transition the platform plays.
+namespace FormsControls.Base
+{
+    public interface IPageAnimation
+    {
+        AnimationDuration Duration { get; set; }
+        AnimationSubtype Subtype { get; set; }
+    }
+
+    public enum AnimationDuration
+    {
+        Short,
+        Medium,
+        Long
+    }
+
+    public enum AnimationSubtype
+    {
+        Default,
+        FromLeft,
+        FromRight,
+        FromTop,
+        FromBottom
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Rg.Plugins.Popup plugin: popup calls on a page's Navigation.
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Extensions
+{
+    public static class NavigationExtension
+    {
+        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true)
+        {
+            return PopupNavigation.Instance.PushAsync(page, animate);
+        }
+
+        public static Task PopPopupAsync(this INavigation navigation, bool animate = true)
+        {
+            return PopupNavigation.Instance.PopAsync(animate);
+        }
+
+        public static Task RemovePopupPageAsync(this INavigation navigation, PopupPage page, bool animate = true)
+        {
+            return PopupNavigation.Instance.RemovePageAsync(page, animate);
+        }
+    }
+}
