@@ -3,9 +3,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Graphics;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin;
-using FFImageLoading.Helpers;
 
 [assembly: ExportRenderer(typeof(Entry), typeof(norvatec.Mobile.Droid.CustomEntryRenderer))]
 namespace norvatec.Mobile.Droid

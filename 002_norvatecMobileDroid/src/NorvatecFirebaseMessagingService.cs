@@ -7,8 +7,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.OS;
 using AndroidX.Core.App;
-using AndroidX.Core.Content;
-using CarouselView.FormsPlugin.Android;
 using Firebase.Messaging;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
@@ -28,6 +26,7 @@ namespace norvatec.Mobile.Droid
 	{
 		public override void OnNewToken(string token)
 		{
+			SendRegistrationToServer(token);
 		}
 
 		public override void OnMessageReceived(RemoteMessage message)
