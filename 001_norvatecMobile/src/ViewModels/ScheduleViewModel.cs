@@ -119,11 +119,8 @@ namespace norvatec.Mobile.ViewModels
                 {
                     ScheduleItem item = new ScheduleItem();
                     item.Id = scheduleDay.ScheduleId;
-                    
-                    if (IsCustomized)
-                        CustomizedDate = CustomizedDate.AddDays(1);
 
-                    item.Date = IsCustomized ? CustomizedDate.ToString("dd-MMM-yyyy") : scheduleDay.Date.ToString("dd-MMM-yyyy");
+                    item.Date = IsCustomized ? CustomizedDate.AddDays(scheduleDay.Day - 1).ToString("dd-MMM-yyyy") : scheduleDay.Date.ToString("dd-MMM-yyyy");
                     item.Day = "Day " + scheduleDay.Day.ToString();
                     item.ActivityListViewHeight = scheduleDay.ScheduleActivities.Count * 75;
 
