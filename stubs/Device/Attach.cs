@@ -19,7 +19,7 @@ namespace AndroidDevice
         sealed class ElementState
         {
             public bool Attached;
-            public bool Appeared;
+            public HashSet<object> AppearedItems = new HashSet<object>();
             public object Renderer;
             public List<DrawnGradient> Gradients = new List<DrawnGradient>();
             public WebState Web;

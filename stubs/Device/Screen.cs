@@ -157,12 +157,9 @@ namespace AndroidDevice
         void WalkCell(Cell cell, List<Node> nodes, ListView list, int row, int depth)
         {
             Attach(cell);
-            var state = StateOf(cell);
-            if (!state.Appeared)
-            {
-                state.Appeared = true;
+            // A row appears once per item: recycled lists hand out new cells on every read.
+            if (StateOf(list).AppearedItems.Add(cell.BindingContext ?? cell))
                 ((IListViewController)list).SendCellAppearing(cell);
-            }
             switch (cell)
             {
                 case ViewCell viewCell when viewCell.View != null:
