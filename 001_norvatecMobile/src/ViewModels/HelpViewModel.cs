@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
-using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
-using Rg.Plugins.Popup.Extensions;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
 using norvatec.Mobile.Views;
@@ -44,10 +42,7 @@ namespace norvatec.Mobile.ViewModels
             if (IsLoading)
                 return;
 
-            LocalDataService localDataService = new LocalDataService();
-            localDataService.Initialize();
-
-            User user = localDataService.IsLoggedIn ? localDataService.User : await SignIn();
+            User user = await SigninViewModel.SignIn(Navigation);
 
             if (user == null)
                 return;
@@ -57,6 +52,7 @@ namespace norvatec.Mobile.ViewModels
 
             try
             {
+                LocalDataService localDataService = new LocalDataService();
                 Conversation conversation;
 
                 if (CrossConnectivity.Current.IsConnected)
@@ -86,27 +82,6 @@ namespace norvatec.Mobile.ViewModels
 
             IsLoading = false;
             OnPropertyChanged("IsLoading");
-        }
-
-        async Task<User> SignIn()
-        {
-            EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
-
-            var signinView = new SigninView();
-
-            signinView.Disappearing += (sender, e) =>
-            {
-                waitHandle.Set();
-            };
-
-            await Navigation.PushPopupAsync(signinView, true);
-
-            await Task.Run(() =>
-            {
-                return waitHandle.WaitOne();
-            });
-
-            return signinView.User;
         }
 
         public async void FaqBtn_Clicked()

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Extensions;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
 using norvatec.Mobile.Views;
@@ -40,30 +38,9 @@ namespace norvatec.Mobile.ViewModels
 
         async Task<User> SignIn()
         {
-            LocalDataService localDataService = new LocalDataService();
-            localDataService.Initialize();
-
-            if (localDataService.IsLoggedIn)
-                return localDataService.User;
-
-            EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
-
-            SigninView signinView = new SigninView();
-            signinView.Disappearing += (sender, e) =>
-            {
-                waitHandle.Set();
-            };
-
-            await Navigation.PushPopupAsync(signinView, true);
-
-            await Task.Run(() =>
-            {
-                return waitHandle.WaitOne();
-            });
-
+            User user = await SigninViewModel.SignIn(Navigation);
             LoadProfile();
-
-            return signinView.User;
+            return user;
         }
 
         public async void MyTripsBtn_Clicked()

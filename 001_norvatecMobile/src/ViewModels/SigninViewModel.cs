@@ -2,6 +2,8 @@ using System;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Extensions;
 using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
 using norvatec.Mobile.Views;
@@ -23,6 +25,33 @@ namespace norvatec.Mobile.ViewModels
         {
             Navigation = navigation;
             SigninView = signinView;
+        }
+
+        // The signed-in user, else the one SigninView hands back (null when it is cancelled).
+        public static async Task<User> SignIn(INavigation navigation)
+        {
+            LocalDataService localDataService = new LocalDataService();
+            localDataService.Initialize();
+
+            if (localDataService.IsLoggedIn)
+                return localDataService.User;
+
+            EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+
+            SigninView signinView = new SigninView();
+            signinView.Disappearing += (sender, e) =>
+            {
+                waitHandle.Set();
+            };
+
+            await navigation.PushPopupAsync(signinView, true);
+
+            await Task.Run(() =>
+            {
+                return waitHandle.WaitOne();
+            });
+
+            return signinView.User;
         }
 
         public async void NextBtn_Clicked()
