@@ -40,8 +40,6 @@ namespace Android.App
     {
         public Intent Intent { get; set; }
 
-        public bool IsFinishing { get; private set; }
-
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -50,7 +48,6 @@ namespace Android.App
 
         public void Finish()
         {
-            IsFinishing = true;
         }
     }
 
@@ -63,11 +60,8 @@ namespace Android.App
     {
         public bool MainLauncher { get; set; }
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool NoHistory { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public LaunchMode LaunchMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -89,12 +83,7 @@ namespace Android.App
 
     public enum NotificationImportance
     {
-        None = 0,
-        Min = 1,
-        Low = 2,
         Default = 3,
-        High = 4,
-        Max = 5,
     }
 
     public class NotificationChannel
@@ -148,14 +137,6 @@ namespace Android.App
             lock (gate)
             {
                 channels.TryAdd(channel.Id, channel);
-            }
-        }
-
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (gate)
-            {
-                return channels.TryGetValue(channelId, out NotificationChannel channel) ? channel : null;
             }
         }
 

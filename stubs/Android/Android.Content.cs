@@ -43,8 +43,6 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; private set; }
 
-        public Bundle Extras => extras == null ? null : new Bundle(extras);
-
         public Intent AddFlags(ActivityFlags flags)
         {
             Flags |= flags;
@@ -86,14 +84,6 @@ namespace Android.Content.PM
     {
         Orientation = 0x80,
         ScreenSize = 0x400,
-    }
-
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
     }
 }
 

@@ -85,53 +85,22 @@ namespace Android.Graphics
 
     public class Bitmap
     {
-        internal Bitmap(int width, int height, byte[] bytes)
+        internal Bitmap(byte[] bytes)
         {
-            Width = width;
-            Height = height;
             Bytes = bytes;
         }
 
-        public int Width { get; }
-        public int Height { get; }
         public byte[] Bytes { get; }
     }
 
     public static class BitmapFactory
     {
-        static readonly byte[] PngSignature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
-
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
         {
             byte[] bytes = new byte[length];
             Array.Copy(data, offset, bytes, 0, length);
-
-            if (length >= 24 && bytes.AsSpan(0, 8).SequenceEqual(PngSignature))
-            {
-                return new Bitmap(ReadInt32(bytes, 16), ReadInt32(bytes, 20), bytes);
-            }
-
-            if (length >= 4 && bytes[0] == 0xFF && bytes[1] == 0xD8)
-            {
-                // Walks the JPEG segments up to the start-of-frame, which holds height then width.
-                int i = 2;
-                while (i + 9 <= length && bytes[i] == 0xFF)
-                {
-                    byte marker = bytes[i + 1];
-                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                    {
-                        return new Bitmap(ReadInt16(bytes, i + 7), ReadInt16(bytes, i + 5), bytes);
-                    }
-                    i += 2 + ReadInt16(bytes, i + 2);
-                }
-            }
-
-            return null;
+            return new Bitmap(bytes);
         }
-
-        static int ReadInt32(byte[] bytes, int index) => bytes[index] << 24 | bytes[index + 1] << 16 | bytes[index + 2] << 8 | bytes[index + 3];
-
-        static int ReadInt16(byte[] bytes, int index) => bytes[index] << 8 | bytes[index + 1];
     }
 }
 

@@ -7,23 +7,12 @@ namespace Android.OS
     {
         readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-        public Bundle()
-        {
-        }
-
-        public Bundle(Bundle b)
-        {
-            values = new Dictionary<string, string>(b.values);
-        }
-
         public void PutString(string key, string value)
         {
             values[key] = value;
         }
 
         public string GetString(string key) => values.TryGetValue(key, out string value) ? value : null;
-
-        public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public ICollection<string> KeySet() => values.Keys;
     }

@@ -96,14 +96,6 @@ namespace AndroidX.Core.App
 
         public class BigTextStyle : Style
         {
-            public string Text { get; private set; }
-
-            public BigTextStyle BigText(string text)
-            {
-                Text = text;
-                return this;
-            }
-
             public BigTextStyle SetBigContentTitle(string title)
             {
                 BigContentTitle = title;

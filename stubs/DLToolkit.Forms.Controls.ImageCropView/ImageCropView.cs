@@ -38,10 +38,8 @@ namespace DLToolkit.Forms.Controls
                         await stream.CopyToAsync(copy);
                     copy.Position = 0;
                     return copy;
-                case FileImageSource fileSource:
-                    return new MemoryStream(File.ReadAllBytes(fileSource.File));
                 default:
-                    throw new NotSupportedException("The picture has no stream or file source.");
+                    throw new NotSupportedException("The picture has no stream source.");
             }
         }
     }

@@ -79,7 +79,7 @@ namespace AndroidDevice
                 renderer.Draw(canvas);
                 state.Renderer = renderer;
                 foreach (var gradient in canvas.DrawnGradients)
-                    state.Gradients.Add(new DrawnGradient(element, Hex(gradient.StartColor), Hex(gradient.EndColor), gradient.Y0 == gradient.Y1));
+                    state.Gradients.Add(new DrawnGradient(Hex(gradient.StartColor), Hex(gradient.EndColor), gradient.Y0 == gradient.Y1));
             }
             catch (Exception ex)
             {
@@ -187,28 +187,17 @@ namespace AndroidDevice
             var state = StateOf(web).Web;
             return state?.Url == null ? "web: (blank)" : "web: " + state.Url + " (" + state.Status + ")";
         }
-
-        // The gradients the head's renderers drew for the visible elements of the screen.
-        public IReadOnlyList<DrawnGradient> DrawnGradients => ui.Invoke(() =>
-        {
-            var nodes = Nodes(TopPage()).ToList();
-            if (TopPopup() is Page popup)
-                nodes.AddRange(Nodes(popup));
-            return nodes.Select(n => n.Element).Distinct().SelectMany(GradientsOf).ToList();
-        });
     }
 
     public sealed class DrawnGradient
     {
-        internal DrawnGradient(Element element, string start, string end, bool horizontal)
+        internal DrawnGradient(string start, string end, bool horizontal)
         {
-            Element = element;
             Start = start;
             End = end;
             Horizontal = horizontal;
         }
 
-        public Element Element { get; }
         public string Start { get; }
         public string End { get; }
         public bool Horizontal { get; }

@@ -18,7 +18,7 @@
 //   phone.Sms, phone.LastSmsCode()      text messages received
 //   phone.Notifications, phone.OpenNotification(n)   the notification shade (1-based), tapping one
 //   phone.Token                         the phone's messaging token (FCM endpoint: POST /fcm/send)
-//   phone.Alerts, phone.OpenedUris, phone.Errors, phone.DrawnGradients, phone.GetEntryState(name)
+//   phone.Alerts, phone.OpenedUris, phone.GetEntryState(name)
 //   phone.Invoke(() => ...)             runs code on the UI thread
 //   phone.Dispose()                     stops the phone's thread, timers and endpoint
 // Xamarin.Forms keeps its state in statics: one phone at a time in a process.
@@ -58,7 +58,6 @@ namespace AndroidDevice
         readonly List<Alert> alerts = new List<Alert>();
         readonly List<Sms> sms = new List<Sms>();
         readonly List<string> openedUris = new List<string>();
-        readonly List<Exception> errors = new List<Exception>();
         readonly object gate = new object();
         FcmEndpoint fcm;
         Firebase.Messaging.FirebaseMessagingService messagingService;
@@ -157,14 +156,7 @@ namespace AndroidDevice
 
         void OnError(Exception ex)
         {
-            lock (gate)
-                errors.Add(ex);
             log?.Invoke("app error: " + ex);
-        }
-
-        public IReadOnlyList<Exception> Errors
-        {
-            get { lock (gate) return errors.ToList(); }
         }
 
         public T Invoke<T>(Func<T> function) => ui.Invoke(function);

@@ -6,13 +6,13 @@ namespace AndroidDevice
 {
     public sealed class Servers : IDisposable
     {
+        readonly SqlServer.TdsServer sql;
+
         Servers(SqlServer.TdsServer sql, Easypaisa.EasypaisaServer easypaisa)
         {
-            Sql = sql;
+            this.sql = sql;
             Easypaisa = easypaisa;
         }
-
-        public SqlServer.TdsServer Sql { get; }
 
         public Easypaisa.EasypaisaServer Easypaisa { get; }
 
@@ -34,7 +34,7 @@ namespace AndroidDevice
         public void Dispose()
         {
             Easypaisa.Dispose();
-            Sql.Dispose();
+            sql.Dispose();
         }
     }
 }

@@ -32,11 +32,6 @@ namespace Easypaisa
 
         public bool AnswerPaid { get; set; }
 
-        public IReadOnlyList<EasypaisaOrder> Orders
-        {
-            get { lock (orders) return orders.ToList(); }
-        }
-
         EasypaisaServer() { }
 
         public static EasypaisaServer Start(int port = 14380)

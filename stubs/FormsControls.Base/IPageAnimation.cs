@@ -9,17 +9,11 @@ namespace FormsControls.Base
 
     public enum AnimationDuration
     {
-        Short,
-        Medium,
-        Long
+        Short
     }
 
     public enum AnimationSubtype
     {
-        Default,
-        FromLeft,
-        FromRight,
-        FromTop,
         FromBottom
     }
 }

@@ -7,18 +7,9 @@ namespace Plugin.FilePicker.Abstractions
     {
         public FileData(string filePath)
         {
-            FilePath = filePath;
-            FileName = Path.GetFileName(filePath);
             DataArray = File.ReadAllBytes(filePath);
         }
 
-        public string FileName { get; }
-        public string FilePath { get; }
         public byte[] DataArray { get; }
-
-        public Stream GetStream()
-        {
-            return new MemoryStream(DataArray);
-        }
     }
 }

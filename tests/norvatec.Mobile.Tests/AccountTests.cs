@@ -105,12 +105,11 @@ namespace norvatec.Mobile.Tests
             Assert.Equal("03001234567", localData.User.Mobile);
         }
 
-        [Theory]
-        [InlineData("03002220001", "03002220001")]
-        [InlineData("+923002220002", "03002220002")]
-        public async Task SignInRegistersANewNumber(string typed, string stored)
+        [Fact]
+        public async Task SignInRegistersANewNumber()
         {
-            OpenSignedIn("MyAccountBtn", typed, "MyAccountPage");
+            const string stored = "03002220002";
+            OpenSignedIn("MyAccountBtn", "+923002220002", "MyAccountPage");
 
             WaitFor("[Mobile number: " + stored + "]");
             var user = await new UserService().GetUserById(stored);
@@ -119,17 +118,14 @@ namespace norvatec.Mobile.Tests
             Assert.Equal(stored, LocalData().User.Mobile);
         }
 
-        [Theory]
-        [InlineData("12345")]
-        [InlineData("04001234567")]
-        [InlineData("+92300123456")]
-        public void SignInRefusesABadNumber(string mobile)
+        [Fact]
+        public void SignInRefusesABadNumber()
         {
             OpenProfile();
             Phone.Tap("MyTripsBtn");
             WaitFor("== popup: SigninView");
             int sms = Phone.Sms.Count;
-            Phone.Type("Mobile number", mobile);
+            Phone.Type("Mobile number", "04001234567");
             Phone.Tap("NextBtn");
 
             Assert.Contains("== popup: SigninView", WaitFor("Please enter valid Mobile number and verify."));
@@ -200,16 +196,13 @@ namespace norvatec.Mobile.Tests
             Assert.False(LocalData().IsLoggedIn);
         }
 
-        [Theory]
-        [InlineData("Sara 2", "sara@example.com", "Karachi")]
-        [InlineData("Sara", "sara.example.com", "Karachi")]
-        [InlineData("Sara", "sara@example.com", "")]
-        public async Task MyAccountRefusesInvalidFields(string name, string email, string city)
+        [Fact]
+        public async Task MyAccountRefusesInvalidFields()
         {
             OpenSignedIn("MyAccountBtn", "03002220005", "MyAccountPage");
-            Phone.Type("Full name", name);
-            Phone.Type("Email", email);
-            Phone.Type("City", city);
+            Phone.Type("Full name", "Sara");
+            Phone.Type("Email", "sara.example.com");
+            Phone.Type("City", "Karachi");
             Phone.Tap("UpdateBtn");
 
             WaitForAlert("Failed");

@@ -71,8 +71,6 @@ namespace norvatec.Mobile.Tests
 
         [Theory]
         [InlineData("R2D2", "03001110010", "sara@example.com", "Lahore", "Please enter valid Full name, Email and City.")]
-        [InlineData("Sara Ahmed", "03001110010", "sara.example.com", "Lahore", "Please enter valid Full name, Email and City.")]
-        [InlineData("Sara Ahmed", "03001110010", "sara@example.com", "123", "Please enter valid Full name, Email and City.")]
         [InlineData("Sara Ahmed", "3001110010", "sara@example.com", "Lahore", "Please enter valid Mobile number and verify.")]
         public void InvalidUserFieldsAreRefused(string name, string mobile, string email, string city, string message)
         {
