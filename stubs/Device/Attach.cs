@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
@@ -33,6 +34,7 @@ namespace AndroidDevice
             public string Url;
             public string Status;
             public string Html;
+            public string Title;
         }
 
         readonly ConditionalWeakTable<Element, ElementState> states = new ConditionalWeakTable<Element, ElementState>();
@@ -127,6 +129,7 @@ namespace AndroidDevice
             state.Url = url;
             state.Status = "loading";
             state.Html = null;
+            state.Title = null;
             var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
             ((IWebViewController)web).SendNavigating(navigating);
             if (navigating.Cancel)
@@ -165,6 +168,8 @@ namespace AndroidDevice
                     state.Url = finalUrl;
                     state.Status = loaded ? "loaded" : "failed";
                     state.Html = loaded ? html : null;
+                    var title = Regex.Match(state.Html ?? "", @"<title>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                    state.Title = title.Success ? WebUtility.HtmlDecode(title.Groups[1].Value.Trim()) : null;
                     ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, finalUrl,
                         loaded ? WebNavigationResult.Success : WebNavigationResult.Failure));
                 });
@@ -185,7 +190,7 @@ namespace AndroidDevice
         string WebLine(WebView web)
         {
             var state = StateOf(web).Web;
-            return state?.Url == null ? "web: (blank)" : "web: " + state.Url + " (" + state.Status + ")";
+            return state?.Url == null ? "web: (blank)" : "web: " + state.Url + " (" + state.Status + ")" + (state.Title == null ? "" : " " + state.Title);
         }
     }
 

@@ -3,7 +3,7 @@
 //
 // Library API (every operation runs on the phone's UI thread; the app's async work goes on after it
 // returns, so read the result with WaitFor/WaitUntil):
-//   var servers = Servers.StartAll(databaseFile, dataSql);   // SQL Server stand-in :14330, Easypaisa :14380
+//   var servers = Servers.StartAll(databaseFile, dataSql);   // SQL Server stand-in :14330, Easypaisa :14380, website :14370
 //   var phone = Phone.Start(filesDir);                        // the phone, FCM endpoint :14390, launcher activity
 //   phone.Screen()                      text of the top page, the top popup over it, the pending alert
 //   phone.WaitFor(text, timeout) / WaitUntil(screen => ..., timeout)   poll the screen, throw with it on timeout
@@ -26,7 +26,7 @@
 // The screen, one item a line: "network: on|off", "== page: <type>", labels as their text, entries
 // "[placeholder: text]" (" (locked)" when disabled), buttons "(text)", "[x] text"/"[ ] text" check
 // boxes, "(o) text"/"( ) text" radio buttons, list rows "1. text | text" (nested lists indented),
-// "carousel: 2/3" then the current item, "web: <url> (loading|loaded|failed)",
+// "carousel: 2/3" then the current item, "web: <url> (loading|loaded|failed)" and the loaded page's title,
 // "gradient: #RRGGBB -> #RRGGBB (horizontal|vertical)", "(loading…)", "[date: dd-MM-yyyy]"; then
 // "== popup: <type>" and its items, "== date picker: dd-MM-yyyy" while one is open,
 // "== file picker: waiting for a file", "== alert: <title>", its message and "(accept) (cancel)".

@@ -1,5 +1,5 @@
-// Stand-in for the phone (Android device): the console. Starts the SQL Server and Easypaisa stand-ins
-// and the phone, keeping the database and the app's files in ~/.norvatec-phone between runs, then
+// Stand-in for the phone (Android device): the console. Starts the SQL Server, Easypaisa and website
+// stand-ins and the phone, keeping the database and the app's files in ~/.norvatec-phone between runs, then
 // reads commands and prints the screen after each.
 using System;
 using System.Globalization;

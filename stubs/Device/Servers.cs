@@ -1,40 +1,41 @@
 // Stand-in for the phone (Android device): starts the servers the app talks to on this machine, the
-// SQL Server stand-in and the Easypaisa stand-in, as the console start does.
+// SQL Server, Easypaisa and website stand-ins, as the console start does.
 using System;
 
 namespace AndroidDevice
 {
     public sealed class Servers : IDisposable
     {
-        readonly SqlServer.TdsServer sql;
+        SqlServer.TdsServer sql;
+        Website.WebsiteServer website;
 
-        Servers(SqlServer.TdsServer sql, Easypaisa.EasypaisaServer easypaisa)
-        {
-            this.sql = sql;
-            Easypaisa = easypaisa;
-        }
+        Servers() { }
 
-        public Easypaisa.EasypaisaServer Easypaisa { get; }
+        public Easypaisa.EasypaisaServer Easypaisa { get; private set; }
 
         // dataSql is run only when the database file is new.
-        public static Servers StartAll(string databaseFile, string dataSql = null, int sqlPort = 14330, int easypaisaPort = 14380)
+        public static Servers StartAll(string databaseFile, string dataSql = null, int sqlPort = 14330, int easypaisaPort = 14380, int websitePort = 14370)
         {
-            var sql = SqlServer.TdsServer.Start(sqlPort, databaseFile, dataSql);
+            var servers = new Servers();
             try
             {
-                return new Servers(sql, global::Easypaisa.EasypaisaServer.Start(easypaisaPort));
+                servers.sql = SqlServer.TdsServer.Start(sqlPort, databaseFile, dataSql);
+                servers.Easypaisa = global::Easypaisa.EasypaisaServer.Start(easypaisaPort);
+                servers.website = global::Website.WebsiteServer.Start(websitePort);
             }
             catch
             {
-                sql.Dispose();
+                servers.Dispose();
                 throw;
             }
+            return servers;
         }
 
         public void Dispose()
         {
-            Easypaisa.Dispose();
-            sql.Dispose();
+            website?.Dispose();
+            Easypaisa?.Dispose();
+            sql?.Dispose();
         }
     }
 }

@@ -98,6 +98,6 @@ INSERT INTO Coupon (Code, Discount, Expiry, StartFrom) VALUES
 ('FUT020', 20, '2099-12-31', '2099-01-01');
 
 INSERT INTO NewsFeed (Title, Date, Picture, Url, Views) VALUES
-('Ten things to pack for the northern areas', '2026-09-10 10:00:00.000', NULL, 'http://localhost:14380/website/blog/1', 1250),
-('A weekend in Murree and Nathia Gali', '2026-10-02 09:30:00.000', NULL, 'http://localhost:14380/website/blog/2', 840),
-('Why Hunza is best in autumn', '2026-11-18 18:00:00.000', NULL, 'http://localhost:14380/website/blog/3', 2310);
+('Ten things to pack for the northern areas', '2026-09-10 10:00:00.000', NULL, 'http://localhost:14370/blog/1', 1250),
+('A weekend in Murree and Nathia Gali', '2026-10-02 09:30:00.000', NULL, 'http://localhost:14370/blog/2', 840),
+('Why Hunza is best in autumn', '2026-11-18 18:00:00.000', NULL, 'http://localhost:14370/blog/3', 2310);

@@ -20,11 +20,11 @@ namespace norvatec.Mobile.Tests
         public void BlogListsPostsNewestFirstAndOpensOne()
         {
             Open("BlogBtn", "NewsFeedPage");
-            var screen = WaitFor("Spring in Hunza");
+            var screen = WaitFor("Why Hunza is best in autumn");
 
-            Assert.Matches(@"1\. 01-Dec-2026 \|.* Packing for the north \| \d+ days ago \| 45\n2\. 01-Nov-2026 \|.* Spring in Hunza \| \d+ days ago \| 120\n", screen);
+            Assert.Matches(@"1\. 01-Dec-2026 \|.* Ten things to pack for the northern areas \| \d+ days ago \| 45\n2\. 01-Nov-2026 \|.* Why Hunza is best in autumn \| \d+ days ago \| 120\n", screen);
             Phone.Item(2);
-            Assert.Contains("== page: NewsFeedDetailsPage\n", WaitFor("web: http://localhost:14380/website/blog/1 (failed)"));
+            Assert.Contains("== page: NewsFeedDetailsPage\n", WaitFor("web: http://localhost:14370/blog/3 (loaded) Why Hunza is best in autumn"));
         }
 
         [Theory]
@@ -33,17 +33,17 @@ namespace norvatec.Mobile.Tests
         public void BlogSearchFiltersByTitleAndRefreshShowsAll(bool byEnter)
         {
             Open("BlogBtn", "NewsFeedPage");
-            WaitFor("Spring in Hunza");
+            WaitFor("Why Hunza is best in autumn");
             Phone.Type("Search blogs...", "HUNZA ");
             if (byEnter)
                 Phone.Enter("Search blogs...");
             else
                 Phone.Tap("SearchBtn");
 
-            Assert.DoesNotContain("Packing for the north", WaitUntil(screen => !screen.Contains("Packing for the north")));
-            Assert.Contains("Spring in Hunza", Phone.Screen());
+            Assert.DoesNotContain("Ten things to pack for the northern areas", WaitUntil(screen => !screen.Contains("Ten things to pack for the northern areas")));
+            Assert.Contains("Why Hunza is best in autumn", Phone.Screen());
             PullToRefresh("NewsFeedListView");
-            Assert.Contains("Spring in Hunza", WaitFor("Packing for the north"));
+            Assert.Contains("Why Hunza is best in autumn", WaitFor("Ten things to pack for the northern areas"));
         }
 
         [Fact]
@@ -82,7 +82,7 @@ namespace norvatec.Mobile.Tests
             Open("HelpBtn", "HelpPage");
             Phone.Tap("Privacy Policy");
 
-            Assert.Contains("== page: PrivacyPolicyPage", WaitFor("web: http://localhost:14380/website/privacy-policy (failed)"));
+            Assert.Contains("== page: PrivacyPolicyPage", WaitFor("web: http://localhost:14370/privacy-policy (loaded) Privacy Policy"));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Tests
 
         [Theory]
         [InlineData("screen=bookingdetails&tripId=4&bookingId=WXYZ434", "TripDetailsPage", "Booking Id: WXYZ434")]
-        [InlineData("newsFeedId=2", "NewsFeedDetailsPage", "web: http://localhost:14380/website/blog/2")]
+        [InlineData("newsFeedId=2", "NewsFeedDetailsPage", "web: http://localhost:14370/blog/1 (loaded) Ten things to pack for the northern areas")]
         [InlineData("conversation_id=1&conversation_title=Trip support", "ConversationPage", "Trip support")]
         public async Task OpeningANotificationStartsTheAppAtItsScreen(string extras, string page, string text)
         {

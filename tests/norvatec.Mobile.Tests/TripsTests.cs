@@ -107,7 +107,7 @@ namespace norvatec.Mobile.Tests
             WaitForAlert("Select Seats");
             Phone.Answer("OK");
             Phone.Tap("AboutBtn");
-            WaitFor("web: http://localhost:14380/website/trip?id=1");
+            WaitFor("web: http://localhost:14370/trips/1 (loaded) Hunza Valley");
             Phone.Back();
             WaitFor("== page: BookingPage");
 

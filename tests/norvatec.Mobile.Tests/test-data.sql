@@ -30,8 +30,8 @@ INSERT INTO Coupon (Code, Discount, Expiry, StartFrom) VALUES
 ('FUT020', 20, '2099-12-31', '2099-01-01');
 
 INSERT INTO NewsFeed (Title, Date, Picture, Url, Views) VALUES
-('Spring in Hunza', '2026-11-01 10:00:00', NULL, 'http://localhost:14380/website/blog/1', 120),
-('Packing for the north', '2026-12-01 10:00:00', NULL, 'http://localhost:14380/website/blog/2', 45);
+('Why Hunza is best in autumn', '2026-11-01 10:00:00', NULL, 'http://localhost:14370/blog/3', 120),
+('Ten things to pack for the northern areas', '2026-12-01 10:00:00', NULL, 'http://localhost:14370/blog/1', 45);
 
 INSERT INTO [User] (Mobile, FullName, Email, City, Picture, DateTime, FirebaseMessagingToken, IsBlocked) VALUES
 ('03001234567', 'Ali Khan', 'ali@example.com', 'Lahore', NULL, '2026-01-01 10:00:00', '', 0),

@@ -18,7 +18,7 @@ namespace norvatec.Mobile.ViewModels
             Navigation = navigation;
 
             Title = "About " + trip.Title;
-            Url = Properties.Resources.WebsiteUrl + "trip?id=" + trip.Id.ToString();
+            Url = Properties.Resources.WebsiteUrl + "trips/" + trip.Id.ToString();
             IsWebViewVisible = false;
             IsLoading = true;
         }
