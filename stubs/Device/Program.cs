@@ -24,6 +24,7 @@ namespace AndroidDevice
             using (Servers.StartAll(Path.Combine(home, "norvatec.db"), dataSql))
             using (var phone = Phone.Start(Path.Combine(home, "files"), log: line => Console.WriteLine("* " + line)))
             {
+                phone.ShowImages = true;
                 Console.WriteLine("token: " + phone.Token);
                 Console.WriteLine(Help);
                 Console.Write(Settle(phone));

@@ -5,6 +5,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
+using norvatec.Mobile.ViewModels;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -92,8 +94,12 @@ namespace norvatec.Mobile.Tests
         }
 
         [Fact]
-        public void SignInLoadsAndKeepsTheExistingUser()
+        public async Task SignInLoadsAndKeepsTheExistingUserWithThisPhonesToken()
         {
+            var users = new UserService();
+            var ali = await users.GetUserById("03001234567");
+            ali.FirebaseMessagingToken = "another phone";
+            await users.UpdateUser(ali.Mobile, ali);
             var screen = OpenSignedIn("MyAccountBtn", "03001234567", "MyAccountPage");
 
             Assert.Contains("[Full name: Ali Khan]", WaitFor("[Email: ali@example.com]"));
@@ -103,6 +109,7 @@ namespace norvatec.Mobile.Tests
             var localData = LocalData();
             Assert.True(localData.IsLoggedIn);
             Assert.Equal("03001234567", localData.User.Mobile);
+            Assert.Equal(Phone.Token, (await users.GetUserById("03001234567")).FirebaseMessagingToken);
         }
 
         [Fact]
@@ -179,10 +186,11 @@ namespace norvatec.Mobile.Tests
             Phone.PickFile(file);
             WaitFor("== popup: AdjustPictureView");
             Phone.Tap("AdjustBtn");
-            WaitUntil(screen => !screen.Contains("== popup:"));
+            WaitUntil(screen => OnPage(page => ((MyAccountViewModel)page.BindingContext).Picture is StreamImageSource));
             Phone.Tap("UpdateBtn");
             WaitForAlert("Updated");
             Phone.Answer("OK");
+            WaitFor("\nSara Ahmed\n");
 
             var user = await new UserService().GetUserById("03002220004");
             Assert.Equal(("Sara Ahmed", "sara@example.com", "Karachi"), (user.FullName, user.Email, user.City));
@@ -245,9 +253,20 @@ namespace norvatec.Mobile.Tests
             WaitForAlert("Failed");
             Assert.Contains("couldn't make the payment", Phone.Alerts[0].Message);
             Phone.Answer("OK");
-            Fixture.Servers.Easypaisa.AnswerPaid = true;
+            int popupsUnderCardPage = -1;
+            Phone.Invoke(() => ((NavigationPage)Phone.App.MainPage).Pushed += (sender, e) => popupsUnderCardPage = PopupNavigation.Instance.PopupStack.Count);
+            Phone.Tap("Credit Card");
             Phone.Tap("PayBtn");
+            WaitForAlert("Failed");
+            Assert.Equal(0, popupsUnderCardPage);
+            Phone.Answer("OK");
+            Assert.DoesNotContain("== popup:", WaitFor("== page: TripDetailsPage"));
 
+            Fixture.Servers.Easypaisa.AnswerPaid = true;
+            Phone.Tap("MakePaymentBtn");
+            WaitFor("Pay Amount: 20000/-");
+            Phone.Tap("Credit Card");
+            Phone.Tap("PayBtn");
             screen = WaitFor("Remaining amount\n0/-");
             Assert.Contains("Booking Confirmed", screen);
             Assert.Contains("Paid amount\n20000/-", screen);

@@ -54,6 +54,33 @@ namespace norvatec.Mobile.Tests
             Assert.Equal("Booking Confirmed", new BookingService().GetBookingsByUser("03001110002").Result.Single().Status);
         }
 
+        [Fact]
+        public void BookingWithA92NumberIsTheUsersInMyTripsAndTheProfileTab()
+        {
+            Phone.Tap("ProfileBtn");
+            WaitFor("Guest");
+            Phone.Tap("CalendarBtn");
+            WaitFor("Murree Hills");
+            Phone.Item(2);
+            WaitFor(" Seater");
+            Phone.Tap("1");
+            Phone.Tap("BookNowBtn");
+            WaitFor("== page: ConfirmBookingPage");
+            Confirm("Hina Khan", "+923001110005", "hina@example.com", "Lahore");
+            Verify();
+            WaitForAlert("Thank You!");
+            Phone.Answer("OK");
+            WaitFor("== page: TripDetailsPage");
+            Phone.Back();
+            Phone.Back();
+            Phone.Back();
+
+            Phone.Tap("ProfileBtn");
+            Assert.Contains("== page: MainPage", WaitFor("Hina Khan"));
+            Phone.Tap("MyTripsBtn");
+            Assert.Contains("== page: MyTripsPage", WaitFor("| Murree Hills | 2 Days, 1 Seats | Pending Payment"));
+        }
+
         [Theory]
         [InlineData("Easypaisa Mobile Account", "03001110003")]
         [InlineData("Credit Card", "03001110004")]

@@ -90,14 +90,14 @@ namespace norvatec.Mobile.Tests
         {
             Open("HelpBtn", "HelpPage");
             Phone.Tap("Live chat");
-            SignIn("03002220007");
+            SignIn("03001234567");
             WaitUntil(screen => screen.Contains("== page: ConversationPage") && !screen.Contains("(loading…)"));
             Phone.Type("Type a message", "Is the bus air conditioned?");
             Phone.Tap("SendBtn");
 
             WaitFor("1. " + DateTime.Now.ToString("dd-MMM-yyyy") + " | Is the bus air conditioned? | ");
             Assert.Equal(LayoutAlignment.End, BubbleAlignment("Is the bus air conditioned?"));
-            var conversation = await new ConversationService().GetConversationByUser("03002220007");
+            var conversation = await new ConversationService().GetConversationByUser("03001234567");
             await new ConversationService().SendMessage(new ConversationMessage { ConversationId = conversation.Id, Message = "Yes, it is.", DateTime = DateTime.Now, IsFromUser = false });
             WaitFor("\n2. Yes, it is. | ");
             Assert.Equal(LayoutAlignment.Start, BubbleAlignment("Yes, it is."));
@@ -109,6 +109,8 @@ namespace norvatec.Mobile.Tests
             await Push("Chat while closed", data);
             Assert.DoesNotContain(Phone.Notifications, n => n.Title == "Chat while open");
             Assert.Contains(Phone.Notifications, n => n.Title == "Chat while closed");
+            Phone.Back();
+            Assert.Contains("== page: MainPage", WaitFor("Ali Khan"));
         }
 
         LayoutAlignment BubbleAlignment(string message) => OnPage(page =>

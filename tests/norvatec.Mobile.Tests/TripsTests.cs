@@ -180,9 +180,11 @@ namespace norvatec.Mobile.Tests
             Phone.Tap("Get 20% discount for School/College Trip");
             WaitFor("Ticket Rate\n7200/-\nSeats\n3\nAmount\n21600/-");
             Phone.Tap("Check for Honeymoon Trip");
-            WaitFor("[No. of seats: 2]\nTicket Rate\n7200/-\nSeats\n2\nAmount\n14400/-");
+            Assert.Contains("[x] Check for Honeymoon Trip", Phone.Screen());
+            Assert.Contains("[No. of seats: 3]\nTicket Rate\n7200/-\nSeats\n3\nAmount\n21600/-", Phone.Screen());
             Phone.Tap("(Includes)");
             WaitForAlert("Honeymoon Trip");
+            Assert.DoesNotContain("room", Phone.Alerts[0].Message);
             Phone.Answer("OK");
 
             Phone.Tap("ScheduleBtn");
@@ -193,7 +195,7 @@ namespace norvatec.Mobile.Tests
             Phone.Tap("NextBtn");
             screen = WaitFor("== page: ConfirmBookingPage");
             Assert.Contains("Hunza Custom (Honeymoon)", screen);
-            Assert.Contains("Total Seats: #2\nTicket Rate: 7200/-\nTotal Amount: 14400/-", screen);
+            Assert.Contains("Total Seats: #3\nTicket Rate: 7200/-\nTotal Amount: 21600/-", screen);
             Assert.DoesNotContain("I want Separate Room", screen);
         }
 

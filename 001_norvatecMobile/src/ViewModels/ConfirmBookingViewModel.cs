@@ -192,7 +192,7 @@ namespace norvatec.Mobile.ViewModels
                             {
                                 Id = GenerateBookingId(),
                                 TripId = Trip.Id,
-                                UserId = Mobile,
+                                UserId = Mobile.Replace("+92", "0"),
                                 DateTime = DateTime.Now,
                                 DepartureDate = Trip.DateStart,
                                 DepartureTime = Trip.TimeStart,

@@ -58,16 +58,17 @@ namespace norvatec.Mobile.ViewModels
                     await bookingService.UpdateStatusById(BookingId, "Booking Confirmed");
 
                     MakePaymentView.UpdateResult(true);
-                    await Navigation.RemovePopupPageAsync(MakePaymentView, true);
+                    if (!CreditCard)
+                        await Navigation.RemovePopupPageAsync(MakePaymentView, true);
                 }
                 else
                 {
-                    await MakePaymentView.DisplayAlert("Failed", "We couldn't make the payment, please try again later.", "OK");
+                    await AlertPage.DisplayAlert("Failed", "We couldn't make the payment, please try again later.", "OK");
                 }
             }
             catch (Exception ex)
             {
-                await MakePaymentView.DisplayAlert("Failed", ex.Message, "OK");
+                await AlertPage.DisplayAlert("Failed", ex.Message, "OK");
             }
 
             IsLoading = false;
@@ -98,14 +99,19 @@ namespace norvatec.Mobile.ViewModels
                 }
             }
 
-            // Credit Card: a popup has no navigation stack of its own, so the payment page goes on the app's
+            // Credit Card: a popup stays above every page and has no navigation stack of its own, so it
+            // closes first and the payment page goes on the app's
             else if (CreditCard)
             {
+                await Navigation.RemovePopupPageAsync(MakePaymentView, true);
                 return await easypaisaPaymentService.CreditCard_Payment(BookingId, RemainingAmount, user.Mobile, user.Email, Application.Current.MainPage.Navigation);
             }
 
             return false;
         }
+
+        // Once the card page has opened, the popup is gone and the app's page tells the result
+        Page AlertPage => CreditCard ? Application.Current.MainPage : MakePaymentView;
 
         public async void CancelBtn_Clicked()
         {

@@ -86,6 +86,7 @@ namespace norvatec.Mobile.ViewModels
                 User = user;
                 localDataService.User = user;
                 localDataService.Save();
+                OnPropertyChanged("FullName");
 
                 await MyAccountPage.DisplayAlert("Updated", "Your account has been updated.", "OK");
             }

@@ -163,16 +163,6 @@ namespace norvatec.Mobile.ViewModels
         public void HoneymoonTripChkBox_CheckedChanged(object sender, EventArgs e)
         {
             IsHoneymoonTrip = (sender as Plugin.InputKit.Shared.Controls.CheckBox).IsChecked;
-
-            if (IsHoneymoonTrip)
-            {
-                NoOfSeats = "2";
-                SelectedSeats = 2;
-                OnPropertyChanged("NoOfSeats");
-                OnPropertyChanged("SelectedSeats");
-            }
-
-            Recompute();
         }
 
         void Recompute()
@@ -189,7 +179,7 @@ namespace norvatec.Mobile.ViewModels
 
         public async void HonemoonTripInculdeLbl_Clicked()
         {
-            await Application.Current.MainPage.DisplayAlert("Honeymoon Trip", "A honeymoon trip is planned for a couple: 2 seats and a separate room for the two of you.", "OK");
+            await Application.Current.MainPage.DisplayAlert("Honeymoon Trip", "A honeymoon trip is booked as a trip of its own, on the date and with the seats you choose.", "OK");
         }
 
         public async void NextBtn_Clicked()

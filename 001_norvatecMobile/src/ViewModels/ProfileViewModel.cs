@@ -22,7 +22,7 @@ namespace norvatec.Mobile.ViewModels
             LoadProfile();
         }
 
-        void LoadProfile()
+        public void LoadProfile()
         {
             LocalDataService localDataService = new LocalDataService();
             localDataService.Initialize();
@@ -71,7 +71,10 @@ namespace norvatec.Mobile.ViewModels
 
         public async void HelpBtn_Clicked()
         {
-            await Navigation.PushAsync(new HelpPage());
+            HelpPage helpPage = new HelpPage();
+            helpPage.Disappearing += (sender, e) => LoadProfile();
+
+            await Navigation.PushAsync(helpPage);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

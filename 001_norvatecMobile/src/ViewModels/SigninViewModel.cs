@@ -109,6 +109,11 @@ namespace norvatec.Mobile.ViewModels
                         ShowError("User is blocked.");
                         return;
                     }
+                    else
+                    {
+                        user.FirebaseMessagingToken = localDataService.FirebaseMessagingToken;
+                        await userService.UpdateUser(user.Mobile, user);
+                    }
 
                     localDataService.User = user;
                     localDataService.IsLoggedIn = true;

@@ -288,10 +288,20 @@ namespace norvatec.Mobile.ViewModels
             EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
             MakePaymentView makePaymentView = new MakePaymentView(BookingId, TotalAmount, RemainingAmount);
+            MakePaymentViewModel makePaymentViewModel = (MakePaymentViewModel)makePaymentView.BindingContext;
+            bool isClosed = false;
 
+            // A card payment goes on after the popup closes: it is over once nothing is loading
             makePaymentView.Disappearing += (sender, e) =>
             {
-                waitHandle.Set();
+                isClosed = true;
+                if (!makePaymentViewModel.IsLoading)
+                    waitHandle.Set();
+            };
+            makePaymentViewModel.PropertyChanged += (sender, e) =>
+            {
+                if (isClosed && !makePaymentViewModel.IsLoading)
+                    waitHandle.Set();
             };
 
             await Navigation.PushPopupAsync(makePaymentView, true);

@@ -68,6 +68,10 @@ namespace norvatec.Mobile.Views
                 ProfileTab.Children.Add(
                     new ProfileView());
             }
+            else
+            {
+                ((ProfileViewModel)ProfileTab.Children[0].BindingContext).LoadProfile();
+            }
         }
     }
 }
