@@ -27,8 +27,8 @@ namespace norvatec.Mobile.Droid
                 gd.SetColor(Android.Graphics.Color.Transparent);
                 Control.SetBackgroundDrawable(gd);
 
-                // Turns off keyboard suggestions for the field.
-                Control.SetRawInputType(Android.Text.InputTypes.TextFlagNoSuggestions);
+                // Turns off keyboard suggestions for the field, keeping its keyboard.
+                Control.SetRawInputType(Control.InputType | Android.Text.InputTypes.TextFlagNoSuggestions);
 
                 Control.SetHintTextColor(Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Gray));
             }

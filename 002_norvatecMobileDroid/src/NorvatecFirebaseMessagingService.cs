@@ -31,7 +31,7 @@ namespace norvatec.Mobile.Droid
 
 		public override void OnMessageReceived(RemoteMessage message)
         {
-			this.SendNotification(message.GetNotification().Title, message.GetNotification().Body, message.Data);
+			this.SendNotification(message.GetNotification()?.Title, message.GetNotification()?.Body, message.Data);
 		}
 
 		private async void SendRegistrationToServer(string token)
@@ -47,8 +47,8 @@ namespace norvatec.Mobile.Droid
 			dataService.Save();
             if (dataService.IsLoggedIn)
             {
-                // The update is repeated until it returns without throwing; any exception starts
-                // the next attempt at once.
+                // The update is repeated until it returns without throwing; after an exception the
+                // next attempt starts 10 seconds later.
                 while (true)
                 {
                     try
@@ -62,6 +62,7 @@ namespace norvatec.Mobile.Droid
 					}
                     catch (Exception)
                     {
+						await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(10));
 						continue;
                     }
                 }
@@ -93,8 +94,9 @@ namespace norvatec.Mobile.Droid
 				}
             }
 
-			// OneShot lets this pending intent be sent only once.
-			var pendingIntent = PendingIntent.GetActivity(ApplicationContext, 0, intent, PendingIntentFlags.OneShot);
+			// OneShot lets this pending intent be sent only once; a request code of its own keeps
+			// this notification's extras from being replaced by those of an earlier one.
+			var pendingIntent = PendingIntent.GetActivity(ApplicationContext, new Random().Next(), intent, PendingIntentFlags.OneShot);
 
 			// On Android 8 and later the notification shows only if a channel with this id exists.
 			var notificationBuilder = new NotificationCompat.Builder(this, "norvatec_notification_channel")

@@ -170,27 +170,51 @@ namespace Android.App
 
     public sealed class PendingIntent
     {
+        static readonly Dictionary<(int, Type), PendingIntent> active = new Dictionary<(int, Type), PendingIntent>();
+
         readonly Context context;
         readonly Intent intent;
         readonly PendingIntentFlags flags;
+        readonly (int, Type) key;
         bool sent;
 
-        PendingIntent(Context context, Intent intent, PendingIntentFlags flags)
+        PendingIntent(Context context, Intent intent, PendingIntentFlags flags, (int, Type) key)
         {
             this.context = context;
             this.intent = intent;
             this.flags = flags;
+            this.key = key;
         }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, intent, flags);
+        // As on the device: an intent for the same activity under the same request code gets the pending
+        // intent already made, with that one's extras, until a one-shot pending intent is sent.
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            lock (active)
+            {
+                var key = (requestCode, intent.Component);
+                if (!active.TryGetValue(key, out var pending))
+                {
+                    active[key] = pending = new PendingIntent(context, intent, flags, key);
+                }
+                return pending;
+            }
+        }
 
         public void Send()
         {
-            if (sent && flags.HasFlag(PendingIntentFlags.OneShot))
+            lock (active)
             {
-                throw new CanceledException();
+                if (sent && flags.HasFlag(PendingIntentFlags.OneShot))
+                {
+                    throw new CanceledException();
+                }
+                sent = true;
+                if (flags.HasFlag(PendingIntentFlags.OneShot))
+                {
+                    active.Remove(key);
+                }
             }
-            sent = true;
             context.StartActivity(intent);
         }
 

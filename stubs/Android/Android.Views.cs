@@ -52,7 +52,7 @@ namespace Android.Widget
         {
         }
 
-        public InputTypes InputType { get; private set; }
+        public InputTypes InputType { get; set; }
 
         public ColorStateList HintTextColor { get; private set; }
 
@@ -73,6 +73,9 @@ namespace Android.Text
     [System.Flags]
     public enum InputTypes
     {
+        ClassText = 1,
+        ClassNumber = 2,
+        ClassPhone = 3,
         TextFlagNoSuggestions = 0x80000,
     }
 }

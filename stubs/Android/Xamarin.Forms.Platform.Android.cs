@@ -2,6 +2,7 @@
 using System;
 using Android.Content;
 using Android.OS;
+using Android.Text;
 using Android.Widget;
 
 namespace Xamarin.Forms
@@ -101,6 +102,7 @@ namespace Xamarin.Forms.Platform.Android
             if (e.NewElement != null && Control == null)
             {
                 SetNativeControl(new EditText(Context));
+                Control.InputType = e.NewElement.Keyboard == Keyboard.Telephone ? InputTypes.ClassPhone : e.NewElement.Keyboard == Keyboard.Numeric ? InputTypes.ClassNumber : InputTypes.ClassText;
             }
         }
     }

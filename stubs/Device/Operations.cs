@@ -199,7 +199,8 @@ namespace AndroidDevice
                 return new EntryState(
                     control?.Background is GradientDrawable background && background.Color.A == 0,
                     control != null && control.InputType.HasFlag(InputTypes.TextFlagNoSuggestions),
-                    control?.HintTextColor is ColorStateList hint && hint.DefaultColor.Equals(Android.Graphics.Color.Gray));
+                    control?.HintTextColor is ColorStateList hint && hint.DefaultColor.Equals(Android.Graphics.Color.Gray),
+                    control?.InputType ?? 0);
             });
         }
 
@@ -226,15 +227,17 @@ namespace AndroidDevice
 
     public sealed class EntryState
     {
-        internal EntryState(bool underlineRemoved, bool noSuggestions, bool hintGray)
+        internal EntryState(bool underlineRemoved, bool noSuggestions, bool hintGray, InputTypes inputType)
         {
             UnderlineRemoved = underlineRemoved;
             NoSuggestions = noSuggestions;
             HintGray = hintGray;
+            InputType = inputType;
         }
 
         public bool UnderlineRemoved { get; }
         public bool NoSuggestions { get; }
         public bool HintGray { get; }
+        public InputTypes InputType { get; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Android.Text;
 using CarouselView.FormsPlugin.Abstractions;
 using norvatec.Mobile.Services;
 using Xamarin.Forms;
@@ -81,6 +82,22 @@ namespace norvatec.Mobile.Tests
             Assert.Contains("== page: MyTripsPage", WaitFor("| Murree Hills | 2 Days, 1 Seats | Pending Payment"));
         }
 
+        [Fact]
+        public void SeatTakenMeanwhileCancelsTheBookingAndFreesItsOtherSeat()
+        {
+            OpenConfirm(Hunza, "5", "6");
+            Assert.Equal("OK", new SeatService().BookSeatByNumberAndTripId(1, 6).Result);
+            Confirm("Nida Butt", "03001110020", "nida@example.com", "Lahore");
+            Verify();
+
+            WaitForAlert("Failed");
+            Assert.Equal("Seat #6 is already booked.", Phone.Alerts[0].Message);
+            Assert.Equal("Booking Cancelled", new BookingService().GetBookingsByUser("03001110020").Result.Single().Status);
+            var seats = new SeatService().GetSeatsByTripId(1).Result;
+            Assert.True(seats.Single(s => s.Number == 5).IsAvailable);
+            Assert.False(seats.Single(s => s.Number == 6).IsAvailable);
+        }
+
         [Theory]
         [InlineData("Easypaisa Mobile Account", "03001110003")]
         [InlineData("Credit Card", "03001110004")]
@@ -117,6 +134,7 @@ namespace norvatec.Mobile.Tests
         [InlineData("OLD050", "Expired Coupon", "Total Amount: 10000/-")]
         [InlineData("FUT020", "Not Applicable", "Total Amount: 10000/-")]
         [InlineData("ABC123", "Invalid Coupon", "Total Amount: 10000/-")]
+        [InlineData("NODATE", "Failed", "Total Amount: 10000/-")]
         public void CouponCodeIsAppliedOnlyWhenValid(string code, string alert, string total)
         {
             OpenConfirm(Hunza, "3");
@@ -152,6 +170,8 @@ namespace norvatec.Mobile.Tests
             Assert.Contains("Pay Amount: 4500/-", screen);
             Phone.Tap("Make full payment");
             WaitFor("Pay Amount: 22500/-");
+            Phone.Tap("I want Separate Room");
+            WaitFor("Pay Amount: 18000/-");
         }
 
         [Fact]
@@ -165,6 +185,7 @@ namespace norvatec.Mobile.Tests
                 var state = Phone.GetEntryState(entry);
                 Assert.True(state.UnderlineRemoved && state.NoSuggestions && state.HintGray, entry);
             }
+            Assert.Equal(InputTypes.ClassPhone | InputTypes.TextFlagNoSuggestions, Phone.GetEntryState("Mobile number").InputType);
             Phone.Back();
             Phone.Back();
             WaitFor("== page: MainPage");

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Firebase.Messaging;
 using norvatec.Mobile.Droid;
 using norvatec.Mobile.Services;
 using Xunit;
@@ -20,6 +22,7 @@ namespace norvatec.Mobile.Tests
         public async Task OpeningANotificationStartsTheAppAtItsScreen(string extras, string page, string text)
         {
             var title = "Push " + Guid.NewGuid().ToString("N");
+            await Push("Earlier " + title, new { screen = "homepage" });
             await Push(title, extras.Split('&').Select(pair => pair.Split('=')).ToDictionary(pair => pair[0], pair => pair[1]));
 
             var shade = Phone.Notifications.ToList();
@@ -27,6 +30,17 @@ namespace norvatec.Mobile.Tests
             Assert.Equal("From Norvatec", notification.Text);
             Phone.OpenNotification(shade.IndexOf(notification) + 1);
             Assert.Contains("== page: " + page + "\n", WaitFor(text));
+        }
+
+        [Fact]
+        public void DataOnlyMessageStillOpensItsScreen()
+        {
+            var earlier = Phone.Notifications;
+            Phone.Invoke(() => new NorvatecFirebaseMessagingService().OnMessageReceived(new RemoteMessage(null, null, new Dictionary<string, string> { ["newsFeedId"] = "2" })));
+
+            var shade = Phone.Notifications.ToList();
+            Phone.OpenNotification(shade.IndexOf(shade.Single(n => !earlier.Contains(n))) + 1);
+            Assert.Contains("== page: NewsFeedDetailsPage\n", WaitFor("Ten things to pack"));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Android.Content;
+using norvatec.Mobile.Models;
 using norvatec.Mobile.Services;
 using Xunit;
 
@@ -147,6 +149,7 @@ namespace norvatec.Mobile.Tests
         [Fact]
         public void OfflineScheduleShowsTheKeptCopy()
         {
+            Phone.Invoke(() => SetLocalData(d => d.Schedules = new List<Schedule> { new Schedule { TripId = 1 } }));
             Phone.Tap("Details");
             WaitFor(" Seater");
             Phone.Tap("ScheduleBtn");

@@ -27,7 +27,8 @@ INSERT INTO CustomizedTrip (Title, Days, TicketRate, TimeStart, TripId) VALUES
 INSERT INTO Coupon (Code, Discount, Expiry, StartFrom) VALUES
 ('SAVE10', 10, '2099-12-31', '2020-01-01'),
 ('OLD050', 50, '2020-01-01', '2019-01-01'),
-('FUT020', 20, '2099-12-31', '2099-01-01');
+('FUT020', 20, '2099-12-31', '2099-01-01'),
+('NODATE', 10, NULL, NULL);
 
 INSERT INTO NewsFeed (Title, Date, Picture, Url, Views) VALUES
 ('Why Hunza is best in autumn', '2026-11-01 10:00:00', NULL, 'http://localhost:14370/blog/3', 120),

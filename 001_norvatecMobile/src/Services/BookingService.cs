@@ -16,7 +16,7 @@ namespace norvatec.Mobile.Services
 
             await Task.Run(() =>
             {
-                SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
+                using SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
                 _connection.Open();
 
                 SqlCommand command = new SqlCommand("Select * from Booking where UserId=@UserId order by DateTime desc",_connection);
@@ -54,7 +54,7 @@ namespace norvatec.Mobile.Services
 
             await Task.Run(() =>
             {
-                SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
+                using SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
                 _connection.Open();
 
                 SqlCommand command = new SqlCommand("Select * from Booking where Id=@Id order by DateTime desc", _connection);
@@ -86,7 +86,7 @@ namespace norvatec.Mobile.Services
         {
             await Task.Run(() =>
             {
-                SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
+                using SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
                 _connection.Open();
 
                 SqlCommand command = new SqlCommand("Insert into Booking " +
@@ -118,7 +118,7 @@ namespace norvatec.Mobile.Services
             await Task.Run(() => {
 
 
-                SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
+                using SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
                 _connection.Open();
 
                 SqlCommand command = new SqlCommand("Update Booking set Status=@Status where Id=@Id", _connection);
@@ -138,7 +138,7 @@ namespace norvatec.Mobile.Services
             await Task.Run(() => {
 
 
-                SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
+                using SqlConnection _connection = new SqlConnection(Resources.ConnectionString);
                 _connection.Open();
 
                 SqlCommand command = new SqlCommand("Update Booking set Status=@Status where Id=@Id", _connection);

@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Services
             Conversation conversation = null;
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from Conversation where UserId=@UserId", conn);
                 command.Parameters.Add("@UserId", SqlDbType.VarChar).Value = userId;
@@ -51,7 +51,7 @@ namespace norvatec.Mobile.Services
             List<ConversationMessage> messages = new List<ConversationMessage>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from ConversationMessage where ConversationId=@ConversationId order by DateTime", conn);
                 command.Parameters.Add("@ConversationId", SqlDbType.Int).Value = conversationId;
@@ -76,7 +76,7 @@ namespace norvatec.Mobile.Services
         {
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Insert into ConversationMessage (ConversationId,Message,DateTime,IsFromUser) Values(@ConversationId,@Message,@DateTime,@IsFromUser)", conn);
                 command.Parameters.Add("@ConversationId", SqlDbType.Int).Value = message.ConversationId;

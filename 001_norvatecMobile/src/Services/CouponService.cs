@@ -14,7 +14,7 @@ namespace norvatec.Mobile.Services
             Coupon coupon = null;
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from Coupon where Code=@Code", conn);
                 command.Parameters.Add("@Code", SqlDbType.VarChar).Value = code;

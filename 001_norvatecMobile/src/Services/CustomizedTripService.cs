@@ -14,7 +14,7 @@ namespace norvatec.Mobile.Services
             List<CustomizedTrip> customizedTrips = new List<CustomizedTrip>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from CustomizedTrip order by Title", conn);
                 SqlDataReader reader = command.ExecuteReader();

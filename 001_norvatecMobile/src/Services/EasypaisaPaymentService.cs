@@ -36,6 +36,8 @@ namespace norvatec.Mobile.Services
             IRestResponse response = await client.ExecuteAsync(request);
 
             var content = response.Content;
+            if (string.IsNullOrEmpty(content))
+                return false;
 
             var responseCode = JObject.Parse(content).Value<string>("responseCode");
 
@@ -63,6 +65,8 @@ namespace norvatec.Mobile.Services
             IRestResponse response = await client.ExecuteAsync(request);
 
             var content = response.Content;
+            if (string.IsNullOrEmpty(content))
+                return false;
 
             var responseCode = JObject.Parse(content).Value<string>("responseCode");
             var responseDesc = JObject.Parse(content).Value<string>("responseDesc");

@@ -38,7 +38,7 @@ namespace norvatec.Mobile.Services
                 CreateFile(assemblyPath);
             }
 
-            var fileStream = new FileStream(assemblyPath, FileMode.Open, FileAccess.Read, FileShare.None);
+            using var fileStream = new FileStream(assemblyPath, FileMode.Open, FileAccess.Read, FileShare.None);
             var streamReader = new StreamReader(fileStream);
 
             var localDataService = JsonConvert.DeserializeObject<LocalDataService>(streamReader.ReadToEnd());

@@ -26,7 +26,7 @@ namespace norvatec.Mobile.Services
             List<NewsFeed> newsFeeds = new List<NewsFeed>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand(sql, conn);
                 if (id != null)

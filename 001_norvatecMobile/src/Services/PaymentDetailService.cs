@@ -26,7 +26,7 @@ namespace norvatec.Mobile.Services
             PaymentDetail paymentDetail = new PaymentDetail();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from PaymentDetail where BookingId=@BookingId", conn);
                 command.Parameters.Add("@BookingId", SqlDbType.VarChar).Value = bookingId;
@@ -49,7 +49,7 @@ namespace norvatec.Mobile.Services
         {
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand(sql, conn);
                 command.Parameters.Add("@BookingId", SqlDbType.VarChar).Value = paymentDetail.BookingId;

@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Services
             List<ScheduleActivity> scheduleActivities = new List<ScheduleActivity>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from ScheduleActivity where ScheduleDayId=@ScheduleDayId order by Time", conn);
                 command.Parameters.Add("@ScheduleDayId", SqlDbType.Int).Value = scheduleDayId;

@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Services
             List<ScheduleDay> scheduleDays = new List<ScheduleDay>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from ScheduleDay where ScheduleId=@ScheduleId order by Day", conn);
                 command.Parameters.Add("@ScheduleId", SqlDbType.Int).Value = scheduleId;

@@ -14,7 +14,7 @@ namespace norvatec.Mobile.Services
             Schedule schedule = new Schedule();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from Schedule where TripId=@TripId", conn);
                 command.Parameters.Add("@TripId", SqlDbType.Int).Value = tripId;

@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Services
             List<Seat> seats = new List<Seat>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from Seat where TripId=@TripId", conn);
                 command.Parameters.Add("@TripId", SqlDbType.Int).Value = tripId;
@@ -37,25 +37,26 @@ namespace norvatec.Mobile.Services
 
         public async Task<String> BookSeatByNumberAndTripId(int tripId, int seatNumber)
         {
+            int booked = 0;
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
-                SqlCommand command = new SqlCommand("Update Seat set IsAvailable=@IsAvailable where TripId=@TripId and Number=@SeatNumber", conn);
+                SqlCommand command = new SqlCommand("Update Seat set IsAvailable=@IsAvailable where TripId=@TripId and Number=@SeatNumber and IsAvailable=1", conn);
                 command.Parameters.Add("@TripId", SqlDbType.Int).Value = tripId;
                 command.Parameters.Add("@SeatNumber", SqlDbType.Int).Value = seatNumber;
                 command.Parameters.Add("@IsAvailable", SqlDbType.Bit).Value = false;
-                command.ExecuteNonQuery();
+                booked = command.ExecuteNonQuery();
                 conn.Close();
             });
-            return "OK";
+            return booked > 0 ? "OK" : "Seat #" + seatNumber + " is already booked.";
         }
 
         public async Task<String> UnbookSeatByNumberAndTripId(int tripId, int seatNumber)
         {
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Update Seat set IsAvailable=@IsAvailable where TripId=@TripId and Number=@SeatNumber", conn);
                 command.Parameters.Add("@TripId", SqlDbType.Int).Value = tripId;

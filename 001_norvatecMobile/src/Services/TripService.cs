@@ -15,7 +15,7 @@ namespace norvatec.Mobile.Services
             Trip trip = new Trip();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select * from Trip where Id=@Id", conn);
                 command.Parameters.Add("@Id", SqlDbType.Int).Value = id;
@@ -45,7 +45,7 @@ namespace norvatec.Mobile.Services
             List<Trip> trips = new List<Trip>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select Id,Title,DateStart,TimeStart,DateEnd,Days,TicketRate,DiscountPercentage,IsUpcoming,IsScheduled,IsCustomized from Trip where IsUpcoming=@IsUpcoming order by DateStart", conn);
                 command.Parameters.Add("@IsUpcoming", SqlDbType.Bit).Value = true;
@@ -77,7 +77,7 @@ namespace norvatec.Mobile.Services
             List<byte[]> tripImages = new List<byte[]>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select Picture from Trip where IsUpcoming=@IsUpcoming order by DateStart", conn);
                 command.Parameters.Add("@IsUpcoming", SqlDbType.Bit).Value = true;
@@ -96,7 +96,7 @@ namespace norvatec.Mobile.Services
             List<Trip> trips = new List<Trip>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select Trip.Id,Trip.Title,Trip.DateStart,Trip.TimeStart,Trip.DateEnd,Trip.Days,Trip.TicketRate,Trip.DiscountPercentage,Trip.IsUpcoming,Trip.IsScheduled,Trip.IsCustomized from Trip join Booking on Booking.TripId=Trip.Id and UserId=@UserId order by Booking.DateTime desc", conn);
                 command.Parameters.Add("@UserId", SqlDbType.VarChar).Value = userId;
@@ -128,7 +128,7 @@ namespace norvatec.Mobile.Services
             List<Trip> trips = new List<Trip>();
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Select Id,Title,DateStart,TimeStart,DateEnd,Days,TicketRate,DiscountPercentage,IsUpcoming,IsScheduled,IsCustomized from Trip where IsScheduled=@IsScheduled order by DateStart", conn);
                 command.Parameters.Add("@IsScheduled", SqlDbType.Bit).Value = true;
@@ -160,7 +160,7 @@ namespace norvatec.Mobile.Services
             int tripId = 0;
             await Task.Run(() =>
             {
-                var conn = new SqlConnection(Resources.ConnectionString);
+                using var conn = new SqlConnection(Resources.ConnectionString);
                 conn.Open();
                 SqlCommand command = new SqlCommand("Insert into Trip (Title,DateStart,TimeStart,DateEnd,Days,TicketRate,DiscountPercentage,IsUpcoming,IsScheduled,IsCustomized) OUTPUT Inserted.Id Values(@Title,@DateStart,@TimeStart,@DateEnd,@Days,@TicketRate,@DiscountPercentage,@IsUpcoming,@IsScheduled,@IsCustomized)", conn);
                 command.Parameters.Add("@Title", SqlDbType.VarChar).Value = trip.Title;

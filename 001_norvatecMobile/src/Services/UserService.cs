@@ -13,7 +13,7 @@ namespace norvatec.Mobile.Services
             var user = new User();
             await Task.Run(() =>
             {
-                SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
+                using SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
                 sqlConnection.Open();
 
                 string sqlStatement = "Select * from [User] where Mobile=@Mobile";
@@ -46,7 +46,7 @@ namespace norvatec.Mobile.Services
             {
                 await Task.Run(() =>
                 {
-                    SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
+                    using SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
                     sqlConnection.Open();
 
                     string sqlStatement = "Insert into [User] (Mobile,FullName,Email,City,DateTime,FirebaseMessagingToken,IsBlocked) Values(@Mobile,@FullName,@Email,@City,@DateTime,@FirebaseMessagingToken,@IsBlocked)";
@@ -78,7 +78,7 @@ namespace norvatec.Mobile.Services
         {
             await Task.Run(() =>
             {
-                SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
+                using SqlConnection sqlConnection = new SqlConnection(Properties.Resources.ConnectionString);
                 sqlConnection.Open();
 
                 string sqlStatement = "Update [User] set " +

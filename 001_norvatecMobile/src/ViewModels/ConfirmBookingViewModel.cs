@@ -18,6 +18,7 @@ namespace norvatec.Mobile.ViewModels
         ConfirmBookingPage ConfirmBookingPage { get; set; }
         Trip Trip { get; set; }
         List<int> SeatNumbers { get; set; }
+        bool IsFullPayment { get; set; }
 
         public string Title { get; set; }
         public string FullName { get; set; }
@@ -129,6 +130,7 @@ namespace norvatec.Mobile.ViewModels
 
         public void Payment20RdBtn_Clicked(object sender, EventArgs e)
         {
+            IsFullPayment = !(sender as Plugin.InputKit.Shared.Controls.RadioButton).IsChecked;
             if ((sender as Plugin.InputKit.Shared.Controls.RadioButton).IsChecked)
             {
                 PayAmount = Amount20;
@@ -143,6 +145,7 @@ namespace norvatec.Mobile.ViewModels
 
         public void FullPaymentRdBtn_Clicked(object sender, EventArgs e)
         {
+            IsFullPayment = (sender as Plugin.InputKit.Shared.Controls.RadioButton).IsChecked;
             if ((sender as Plugin.InputKit.Shared.Controls.RadioButton).IsChecked)
             {
                 PayAmount = TotalAmount;
@@ -181,7 +184,7 @@ namespace norvatec.Mobile.ViewModels
                         if (await CheckUserInfo())
                         {
                             // In case of customized trip, first Create Trip then continue
-                            if (Trip.IsCustomized)
+                            if (Trip.IsCustomized && Trip.Id == 0)
                             {
                                 TripService tripService = new TripService();
                                 int tripId = await tripService.CreateTrip(Trip);
@@ -408,7 +411,15 @@ namespace norvatec.Mobile.ViewModels
             SeatService seatService = new SeatService();
             foreach (int seatNumber in SeatNumbers)
             {
-                await seatService.BookSeatByNumberAndTripId(Trip.Id, seatNumber);
+                string seatResult = await seatService.BookSeatByNumberAndTripId(Trip.Id, seatNumber);
+                if (seatResult != "OK")
+                {
+                    // Another booking took the seat first: this booking is cancelled and the seats it took are freed
+                    await bookingService.CancelBookingById(booking.Id);
+                    foreach (int bookedSeat in SeatNumbers.GetRange(0, SeatNumbers.IndexOf(seatNumber)))
+                        await seatService.UnbookSeatByNumberAndTripId(Trip.Id, bookedSeat);
+                    throw new Exception(seatResult);
+                }
             }
 
             ConfirmBtnText = "Done!";
@@ -459,7 +470,7 @@ namespace norvatec.Mobile.ViewModels
             Random rnd = new Random();
             for (int i = 0; i < 4; i++)
             {
-                result += Convert.ToChar(rnd.Next(65, 90)).ToString();
+                result += Convert.ToChar(rnd.Next(65, 91)).ToString();
             }
 
             // TripId
@@ -520,7 +531,7 @@ namespace norvatec.Mobile.ViewModels
                 TotalAmount = Trip.TicketRate * NoOfSeats + SeparateRoomCharges;
                 TotalAmount = TotalAmount - DiscountAmount;
                 Amount20 = (20 * TotalAmount) / 100;
-                PayAmount = Amount20;
+                PayAmount = IsFullPayment ? TotalAmount : Amount20;
             }
             else
             {
@@ -528,7 +539,7 @@ namespace norvatec.Mobile.ViewModels
                 TotalAmount = Trip.TicketRate * NoOfSeats;
                 TotalAmount = TotalAmount - DiscountAmount;
                 Amount20 = (20 * TotalAmount) / 100;
-                PayAmount = Amount20;
+                PayAmount = IsFullPayment ? TotalAmount : Amount20;
             }
 
             OnPropertyChanged("SeparateRoom");
@@ -574,32 +585,40 @@ namespace norvatec.Mobile.ViewModels
                 IsLoading = true;
                 OnPropertyChanged("IsLoading");
 
-                CouponService couponService = new CouponService();
-                Coupon coupon = await couponService.GetCouponByCode(CouponCode);
-
-                if (coupon != null)
+                try
                 {
-                    if (DateTime.Today <= coupon.Expiry)
+                    CouponService couponService = new CouponService();
+                    Coupon coupon = await couponService.GetCouponByCode(CouponCode);
+
+                    if (coupon != null)
                     {
-                        if (Trip.DateStart >= coupon.StartFrom)
+                        if (DateTime.Today <= coupon.Expiry)
                         {
-                            ApplyDiscount(coupon.Discount);
+                            if (Trip.DateStart >= coupon.StartFrom)
+                            {
+                                ApplyDiscount(coupon.Discount);
+                            }
+                            else
+                            {
+                                await ConfirmBookingPage.DisplayAlert("Not Applicable", "Entered coupon can only be applied to the trips starting from " + coupon.StartFrom.ToString("dd-MMM-yyyy") + " or later.", "OK");
+                                RemoveDiscount();
+                            }
                         }
                         else
                         {
-                            await ConfirmBookingPage.DisplayAlert("Not Applicable", "Entered coupon can only be applied to the trips starting from " + coupon.StartFrom.ToString("dd-MMM-yyyy") + " or later.", "OK");
+                            await ConfirmBookingPage.DisplayAlert("Expired Coupon", "Entered coupon has been expired, please try again with another.", "OK");
                             RemoveDiscount();
                         }
                     }
                     else
                     {
-                        await ConfirmBookingPage.DisplayAlert("Expired Coupon", "Entered coupon has been expired, please try again with another.", "OK");
+                        await ConfirmBookingPage.DisplayAlert("Invalid Coupon", "Entered coupon is invalid, please try again with another.", "OK");
                         RemoveDiscount();
                     }
                 }
-                else
+                catch (Exception ex)
                 {
-                    await ConfirmBookingPage.DisplayAlert("Invalid Coupon", "Entered coupon is invalid, please try again with another.", "OK");
+                    await ConfirmBookingPage.DisplayAlert("Failed", ex.Message, "OK");
                     RemoveDiscount();
                 }
             }
@@ -616,7 +635,7 @@ namespace norvatec.Mobile.ViewModels
         void ApplyDiscount(int discountPercentage)
         {
             TotalAmount = Trip.TicketRate * NoOfSeats;
-            DiscountAmount = (TotalAmount / 100) * discountPercentage;
+            DiscountAmount = TotalAmount * discountPercentage / 100;
             TotalAmount = TotalAmount - DiscountAmount;
 
             if (SeparateRoom)
@@ -625,7 +644,7 @@ namespace norvatec.Mobile.ViewModels
             }
 
             Amount20 = (20 * TotalAmount) / 100;
-            PayAmount = Amount20;
+            PayAmount = IsFullPayment ? TotalAmount : Amount20;
             IsDiscountVisible = true;
             OnPropertyChanged("DiscountAmount");
             OnPropertyChanged("TotalAmount");
@@ -645,7 +664,7 @@ namespace norvatec.Mobile.ViewModels
             }
 
             Amount20 = (20 * TotalAmount) / 100;
-            PayAmount = Amount20;
+            PayAmount = IsFullPayment ? TotalAmount : Amount20;
             IsDiscountVisible = false;
             OnPropertyChanged("DiscountAmount");
             OnPropertyChanged("TotalAmount");

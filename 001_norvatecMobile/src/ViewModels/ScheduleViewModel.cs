@@ -104,6 +104,7 @@ namespace norvatec.Mobile.ViewModels
             }
             catch (Exception ex)
             {
+                Items.Clear();
                 LoadScheduleLocally();
             }
 
@@ -152,11 +153,9 @@ namespace norvatec.Mobile.ViewModels
             if (localDataService.Schedules == null)
                 localDataService.Schedules = new List<Schedule>();
 
-            if(!localDataService.Schedules.Exists(sc => sc.TripId == this.TripId))
-            {
-                localDataService.Schedules.Add(schedule);
-                localDataService.Save();
-            }
+            localDataService.Schedules.RemoveAll(sc => sc.TripId == this.TripId);
+            localDataService.Schedules.Add(schedule);
+            localDataService.Save();
         }
 
         void LoadScheduleLocally()

@@ -37,7 +37,7 @@ namespace norvatec.Mobile.Views
         public async Task UpdateResult()
         {
             // JPEG quality 90 on a 0–100 scale; the crop follows the user's selection.
-            var jpg = await CropImage.GetImageAsJpegAsync(90);
+            using var jpg = await CropImage.GetImageAsJpegAsync(90);
        
             using (var ms = new MemoryStream())
             {
