@@ -42,9 +42,9 @@ namespace norvatec.Mobile.Droid
             }
             try
             {
-                var gradientRenderer = e.NewElement as GradientColorHorizontal;
-                StartColor = gradientRenderer.StartColor;
-                EndColor = gradientRenderer.EndColor;
+                var element = e.NewElement as GradientColorHorizontal;
+                StartColor = element.StartColor;
+                EndColor = element.EndColor;
             }
             catch (Exception ex)
             {

@@ -42,9 +42,9 @@ namespace norvatec.Mobile.Droid
             }
             try
             {
-                var gradientRenderer = e.NewElement as GradientColorVertical;
-                StartColor = gradientRenderer.StartColor;
-                EndColor = gradientRenderer.EndColor;
+                var element = e.NewElement as GradientColorVertical;
+                StartColor = element.StartColor;
+                EndColor = element.EndColor;
             }
             catch(Exception ex)
             {

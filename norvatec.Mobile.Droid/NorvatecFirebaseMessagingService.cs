@@ -131,8 +131,8 @@ namespace norvatec.Mobile.Droid
 			var rnd = new Random();
 			// A random id from 0 to 999 means most new notifications are added rather than
 			// replacing an earlier one.
-			int intValue = rnd.Next(0, 1000);
-			notificationManager.Notify(intValue, notification);
+			int notificationId = rnd.Next(0, 1000);
+			notificationManager.Notify(notificationId, notification);
 		}
 	}
 }

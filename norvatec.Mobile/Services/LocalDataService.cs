@@ -32,13 +32,13 @@ namespace norvatec.Mobile.Services
 
         public void Initialize()
         {
-            var assemblyPath = Path.Combine(DependencyService.Get<ICurrentPath>().GetCurrentPath(), "norvatec.binary");
-            if (!File.Exists(assemblyPath))
+            var filePath = Path.Combine(DependencyService.Get<ICurrentPath>().GetCurrentPath(), "norvatec.binary");
+            if (!File.Exists(filePath))
             {
-                CreateFile(assemblyPath);
+                CreateFile(filePath);
             }
 
-            using var fileStream = new FileStream(assemblyPath, FileMode.Open, FileAccess.Read, FileShare.None);
+            using var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None);
             var streamReader = new StreamReader(fileStream);
 
             var localDataService = JsonConvert.DeserializeObject<LocalDataService>(streamReader.ReadToEnd());
@@ -66,8 +66,8 @@ namespace norvatec.Mobile.Services
 
         public void Save()
         {
-            var assemblyPath = Path.Combine(DependencyService.Get<ICurrentPath>().GetCurrentPath(), "norvatec.binary");
-            var fileStream = new FileStream(assemblyPath, FileMode.Create, FileAccess.Write, FileShare.None);
+            var filePath = Path.Combine(DependencyService.Get<ICurrentPath>().GetCurrentPath(), "norvatec.binary");
+            var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
             var streamWriter = new StreamWriter(fileStream);
             streamWriter.Write(JsonConvert.SerializeObject(this));
             streamWriter.Flush();

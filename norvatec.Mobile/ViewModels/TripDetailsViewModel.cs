@@ -47,8 +47,8 @@ namespace norvatec.Mobile.ViewModels
         public bool IsLoading { get; set; }
 
         public ICommand BackPop { get; set; }
-        public ICommand OpenEditAbout { get; set; }
-        public ICommand OpenEditSchedule { get; set; }
+        public ICommand OpenAbout { get; set; }
+        public ICommand OpenSchedule { get; set; }
         public ICommand OpenMakePayment { get; set; }
         public ICommand OpenCancelBooking { get; set; }
 
@@ -80,8 +80,8 @@ namespace norvatec.Mobile.ViewModels
         void CreateCommands()
         {
             BackPop = new Command(() => BackBtn_Clicked());
-            OpenEditAbout = new Command(() => AboutBtn_Clicked());
-            OpenEditSchedule = new Command(() => ScheduleBtn_Clicked());
+            OpenAbout = new Command(() => AboutBtn_Clicked());
+            OpenSchedule = new Command(() => ScheduleBtn_Clicked());
             OpenMakePayment = new Command(() => MakePaymentBtn_Clicked());
             OpenCancelBooking = new Command(() => CancelBookingBtn_Clicked());
         }

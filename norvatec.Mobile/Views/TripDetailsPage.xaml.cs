@@ -32,8 +32,8 @@ namespace norvatec.Mobile.Views
             // TripDetailsViewModel. Replacing the BindingContext later leaves these taps on the
             // old view model's commands.
             BackBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).BackPop });
-            AboutBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenEditAbout });
-            ScheduleBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenEditSchedule });
+            AboutBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenAbout });
+            ScheduleBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenSchedule });
             MakePaymentBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenMakePayment });
             CancelBookingBtn.GestureRecognizers.Add(new TapGestureRecognizer() { Command = (BindingContext as TripDetailsViewModel).OpenCancelBooking });
         }
