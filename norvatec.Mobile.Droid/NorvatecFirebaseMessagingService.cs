@@ -56,7 +56,7 @@ namespace norvatec.Mobile.Droid
 						Models.User user = dataService.User;
 						user.FirebaseMessagingToken = token;
 						Services.UserService userService = new Services.UserService();
-						string result = await userService.UpdateUser(user.Mobile, user);
+						await userService.UpdateUser(user.Mobile, user);
 						
 						break;
 					}

@@ -41,7 +41,7 @@ namespace norvatec.Mobile.Services
 
             var responseCode = JObject.Parse(content).Value<string>("responseCode");
 
-            return responseCode == "0000" ? true : false;
+            return responseCode == "0000";
         }
 
         public async Task<bool> MA_Payment(string orderId, double transactionAmount, string mobileAccountNo, string emailAddress)
@@ -74,7 +74,7 @@ namespace norvatec.Mobile.Services
             if (responseDesc.Contains("LOW BALANCE") || responseDesc.Contains("ACCOUNT DOES NOT EXIST"))
                 throw new Exception(responseDesc);
 
-            return responseCode == "0000" ? true : false;
+            return responseCode == "0000";
         }
 
         public async Task<bool> CreditCard_Payment(string orderId, double transactionAmount, string mobileAccountNo, string emailAddress, INavigation navigation)

@@ -39,9 +39,8 @@ namespace norvatec.Mobile.Services
                     data = notificationData
                 };
 
-                string postbody = JsonConvert.SerializeObject(payload).ToString();
+                string postbody = JsonConvert.SerializeObject(payload);
                 Byte[] byteArray = Encoding.UTF8.GetBytes(postbody);
-                tRequest.ContentLength = byteArray.Length;
                 tRequest.ContentLength = byteArray.Length;
                 using (Stream dataStream = tRequest.GetRequestStream())
                 {

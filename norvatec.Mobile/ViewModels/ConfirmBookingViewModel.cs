@@ -62,13 +62,12 @@ namespace norvatec.Mobile.ViewModels
 
             Title = trip.Title;
             TicketRate = trip.TicketRate;
-            NoOfSeats = NoOfSeats;
             TotalAmount = trip.TicketRate * noOfSeats;
             Amount20 = (20 * TotalAmount) / 100;
             PayAmount = Amount20;
             EasypaisaShop = true;
             ConfirmBtnText = "Confirm Booking";
-            IsSeparateRoomVisible = trip.IsCustomized == true && NoOfSeats < 4 ? false : true;
+            IsSeparateRoomVisible = !(trip.IsCustomized && NoOfSeats < 4);
 
             LoadPage();
         }
@@ -179,7 +178,7 @@ namespace norvatec.Mobile.ViewModels
                 {
                     var result = await ConfirmBookingPage.DisplayAlert("Confirmation", "Are you sure to proceed?", "YES", "NO");
 
-                    if (result == true)
+                    if (result)
                     {
                         if (await CheckUserInfo())
                         {
